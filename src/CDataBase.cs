@@ -13,7 +13,7 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.DB;
+using System.Data.SQLite;
 using System.Data.OleDb;
 using System.Data.SqlClient;
 using System.Globalization;
@@ -524,6 +524,10 @@ namespace System.BOI.Common
                             sqlite_tran.Rollback();
                         else
                             sqlite_tran.Commit();
+                        // The finished transaction is dropped, so later statements and a second
+                        // EndTransaction run without it.
+                        sqlite_tran = null;
+                        sqlite_cmd.Transaction = null;
                         break;
                 }               
             }
