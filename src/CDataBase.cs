@@ -419,14 +419,15 @@ namespace System.BOI.Common
                         sqlite_sda.SelectCommand.CommandText = sql;
                         // Both columns and rows are cleared so the table takes the new query's
                         // shape. Fill skips the first start records and adds at most count, e.g.
-                        // start 20 and count 10 give records 21 to 30. A failure returns -1
-                        // without setting Error or GetError.
+                        // start 20 and count 10 give records 21 to 30.
                         dt.Columns.Clear();
                         dt.Clear();
                         res = sqlite_sda.Fill(start, count, dt);
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
+                        bError = true;
+                        error = e;
                         res = -1;
                     }
                     break;
@@ -565,7 +566,7 @@ namespace System.BOI.Common
             // its column types decide how each value is written.
             if (this.GetData("select * from " + tabname, ref dt) == -1)
             {                
-                CommonFunction.Log("ZalvaRel.log", "本地数据库" + tabname + "访问失败:" + this.Error.Message);
+                CommonFunction.Log("ZalvaRel.log", "本地数据库" + tabname + "访问失败:" + this.Error?.Message);
                 return false;
             }
             // Only an initially empty table gets a transaction, so a first full load is inserted
@@ -761,7 +762,7 @@ namespace System.BOI.Common
             List<Object> data = (List<Object>)json.c_hs["data"];
             DataTable dt = new DataTable();            
             if (this.GetData("select * from " + tabname, ref dt) == -1)
-                    throw new Exception("本地数据库" + tabname + "访问失败:" + this.Error.Message);
+                    throw new Exception("本地数据库" + tabname + "访问失败:" + this.Error?.Message);
             string str = "";
             for (var i = 0; i < dt.Rows.Count; i++)
             {
@@ -797,7 +798,7 @@ namespace System.BOI.Common
             // message.
             DataTable dt = new DataTable();
             if (this.GetData(sql, ref dt) == -1)
-                throw new Exception("获取差异数据时，执行脚本失败\n" + this.Error.Message + "\n" + sql);
+                throw new Exception("获取差异数据时，执行脚本失败\n" + this.Error?.Message + "\n" + sql);
             string xx = "";
             long cc = 0;
             for (int i = 0; i < dt.Rows.Count; i++)

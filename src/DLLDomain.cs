@@ -23,6 +23,8 @@ namespace System.BOI.Common
 
         public void Load(string path, string dllname, string classname)
         {
+            // A domain from an earlier Load is unloaded first, so a reload releases it.
+            UnLoad();
             ad = AppDomain.CreateDomain(dllname);            
             // Both ZalvaRel.dll and the plugin must sit in path, joined with a backslash; the
             // domain is named after dllname.
@@ -91,13 +93,13 @@ namespace System.BOI.Common
         {
             if (assembly == null) return false;
             // The handler must be a public static method of tagClass whose signature fits the
-            // event's delegate type. Only a public add accessor is found, and a missing event or
+            // event's delegate type. The event may be public or not, and a missing event or
             // method throws.
             var evt = typeInstance.GetEvent(EventName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static);
             var tOrgDelegateType = evt.EventHandlerType;
             var dvOrgMethod = tagClass.GetMethod(tagMethod, BindingFlags.Public | BindingFlags.Static);
             var theTargetDelegate = Delegate.CreateDelegate(tOrgDelegateType, dvOrgMethod);
-            var miOrgMethodAdd = evt.GetAddMethod();
+            var miOrgMethodAdd = evt.GetAddMethod(true);
             object[] addHandlerArgs = { theTargetDelegate };
             miOrgMethodAdd.Invoke(objInstance, addHandlerArgs);
             return true;
