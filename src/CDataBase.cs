@@ -211,7 +211,7 @@ namespace System.BOI.Common
         }
 
         //连接状态发生更改
-        void mssql_conn_StateChange(object sender, StateChangeEventArgs e)
+        void sqlite_conn_StateChange(object sender, StateChangeEventArgs e)
         {
             // Subscribers are called only when the new state is Closed, for example from Dispose;
             // the handler is attached after opening, so the opening transition never reaches it.
@@ -272,7 +272,7 @@ namespace System.BOI.Common
                     {
                         sqlite_conn = new SQLiteConnection(connstr);
                         sqlite_conn.Open();
-                        sqlite_conn.StateChange+=new StateChangeEventHandler(mssql_conn_StateChange);
+                        sqlite_conn.StateChange+=new StateChangeEventHandler(sqlite_conn_StateChange);
                         sqlite_cmd = new SQLiteCommand(sqlite_conn);                
                         sqlite_sda = new SQLiteDataAdapter();
                         // The adapter reads through the shared command, so GetData and UpdateData
