@@ -215,9 +215,9 @@ namespace System.BOI.Common
         {
             // Subscribers are called only when the new state is Closed, for example from Dispose;
             // the handler is attached after opening, so the opening transition never reaches it.
-            if (h != null)
+            if (onClose != null)
                 if (e.CurrentState == ConnectionState.Closed) 
-                    h(sender);
+                    onClose(sender);
         }
 
         //关闭事件
@@ -225,34 +225,34 @@ namespace System.BOI.Common
         /// <summary>
         /// Backing delegate for OnClose, read without a lock when the event is raised.
         /// </summary>
-        private OnCloseEventHandler h;
+        private OnCloseEventHandler onClose;
         public event OnCloseEventHandler OnClose
         {
-            // Adds without a lock: it combines against a snapshot of h and retries with
-            // CompareExchange until no other thread replaced h in between, so concurrent
+            // Adds without a lock: it combines against a snapshot of onClose and retries with
+            // CompareExchange until no other thread replaced onClose in between, so concurrent
             // subscriptions are not lost.
             add
             {
-                OnCloseEventHandler v = h;
+                OnCloseEventHandler v = onClose;
                 OnCloseEventHandler c;
                 do
                 {
                     c = v;
                     var n=(OnCloseEventHandler)Delegate.Combine(c, value);
-                    v = System.Threading.Interlocked.CompareExchange(ref h, n, c);
+                    v = System.Threading.Interlocked.CompareExchange(ref onClose, n, c);
                 } while (v != c);
             }
-            // Same retry loop for removal; removing a handler that was never added leaves h
+            // Same retry loop for removal; removing a handler that was never added leaves onClose
             // unchanged.
             remove
             {
-                OnCloseEventHandler v = h;
+                OnCloseEventHandler v = onClose;
                 OnCloseEventHandler c;
                 do
                 {
                     c = v;
                     var n = (OnCloseEventHandler)Delegate.Remove(c, value);
-                    v = System.Threading.Interlocked.CompareExchange(ref h, n, c);
+                    v = System.Threading.Interlocked.CompareExchange(ref onClose, n, c);
                 } while (v != c);
             }
         }
@@ -561,7 +561,7 @@ namespace System.BOI.Common
 
             List<Object> data = (List<Object>)json.c_hs["data"];
             DataTable dt = new DataTable();
-            var fileds = json.c_hs["fields"].ToString().Split(new[] { ',' });
+            var fields = json.c_hs["fields"].ToString().Split(new[] { ',' });
             // The whole local table is read first; its rows drive the update and delete pass, and
             // its column types decide how each value is written.
             if (this.GetData("select * from " + tabname, ref dt) == -1)
@@ -581,7 +581,7 @@ namespace System.BOI.Common
             // is then removed, so only server-listed columns take part in updates and inserts.
             // Listed names without a local column are ignored. The reverse loop keeps indexes
             // valid while removing.
-            foreach (var item in fileds)
+            foreach (var item in fields)
             {
                 var col = dt.Columns.IndexOf(item);
                 if (col > -1) dt.Columns[col].Caption = ".NULL.";
@@ -799,17 +799,17 @@ namespace System.BOI.Common
             DataTable dt = new DataTable();
             if (this.GetData(sql, ref dt) == -1)
                 throw new Exception("获取差异数据时，执行脚本失败\n" + this.Error?.Message + "\n" + sql);
-            string xx = "";
-            long cc = 0;
+            string ids = "";
+            long count = 0;
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                if (cc >= maxcount) break;
-                xx +=  dt.Rows[i]["ID"].ToString()+ ",";
-                cc++;
+                if (count >= maxcount) break;
+                ids +=  dt.Rows[i]["ID"].ToString()+ ",";
+                count++;
             }
-            if (xx.Length > 0)
-                xx = xx.Remove(xx.Length - 1);
-            return xx;
+            if (ids.Length > 0)
+                ids = ids.Remove(ids.Length - 1);
+            return ids;
         }
         #endregion
 
