@@ -603,70 +603,65 @@ namespace System.BOI.Common
                 }
                 if (j < data.Count)
                 {
-                    bool fg = true;
-
-                    if (fg)
-                    {
-                        ht = (Hashtable)data[j];
-                        var updateValues = new List<object>();
-                        // Example: with columns ID, Name (string) and Qty (int) and the record {ID
-                        // 7, Name " Box ", Qty "5"}, this builds "update T set Name=@p0,Qty=5
-                        // where id=7" with @p0 bound to "Box". Column order follows dt.
-                        str = "update " + tabname + " set ";
-                        foreach (DataColumn dc in dt.Columns)
-                        {                            
-                            if (dc.ColumnName != "ID")
+                    ht = (Hashtable)data[j];
+                    var updateValues = new List<object>();
+                    // Example: with columns ID, Name (string) and Qty (int) and the record {ID
+                    // 7, Name " Box ", Qty "5"}, this builds "update T set Name=@p0,Qty=5
+                    // where id=7" with @p0 bound to "Box". Column order follows dt.
+                    str = "update " + tabname + " set ";
+                    foreach (DataColumn dc in dt.Columns)
+                    {                            
+                        if (dc.ColumnName != "ID")
+                        {
+                            str += dc.ColumnName + "=";                                
+                            // Numeric columns take the server text as a literal when it parses
+                            // as a finite invariant-culture number, and 0 when it is missing,
+                            // empty or not a number.
+                            if (dc.DataType == typeof(int) ||
+                                dc.DataType == typeof(long) ||
+                                dc.DataType == typeof(decimal) ||
+                                dc.DataType == typeof(double) ||
+                                dc.DataType == typeof(float) ||
+                                dc.DataType == typeof(short))
                             {
-                                str += dc.ColumnName + "=";                                
-                                // Numeric columns take the server text as a literal when it parses
-                                // as a finite invariant-culture number, and 0 when it is missing,
-                                // empty or not a number.
-                                if (dc.DataType == typeof(int) ||
-                                    dc.DataType == typeof(long) ||
-                                    dc.DataType == typeof(decimal) ||
-                                    dc.DataType == typeof(double) ||
-                                    dc.DataType == typeof(float) ||
-                                    dc.DataType == typeof(short))
-                                {
-                                    if (ht[dc.ColumnName] != null && ht[dc.ColumnName].ToString().Length > 0)
+                                if (ht[dc.ColumnName] != null && ht[dc.ColumnName].ToString().Length > 0)
 
-                                        str += SQLNumber(ht[dc.ColumnName]) + ",";
-                                    else
-                                        str += "0,";
-                                }
-                                else if (dc.DataType == typeof(DateTime))
-                                {
-                                    // Date columns are written as quoted yyyy-MM-dd HH:mm:ss text
-                                    // when the value parses in the current culture, and as null
-                                    // otherwise.
-                                    if (ht[dc.ColumnName] != null)
-                                        if (DateTime.TryParse(ht[dc.ColumnName].ToString(), out time))
-                                            str += "'" + Convert.ToDateTime(ht[dc.ColumnName]).ToString("yyyy-MM-dd HH:mm:ss") + "',";
-                                        else
-                                            str += "null,";
+                                    str += SQLNumber(ht[dc.ColumnName]) + ",";
+                                else
+                                    str += "0,";
+                            }
+                            else if (dc.DataType == typeof(DateTime))
+                            {
+                                // Date columns are written as quoted yyyy-MM-dd HH:mm:ss text
+                                // when the value parses in the current culture, and as null
+                                // otherwise.
+                                if (ht[dc.ColumnName] != null)
+                                    if (DateTime.TryParse(ht[dc.ColumnName].ToString(), out time))
+                                        str += "'" + Convert.ToDateTime(ht[dc.ColumnName]).ToString("yyyy-MM-dd HH:mm:ss") + "',";
                                     else
                                         str += "null,";
-                                }
-                                else if (ht[dc.ColumnName] != null)
-                                {
-                                    // Every other column type goes in as a numbered parameter
-                                    // holding the trimmed string, so the text never becomes part
-                                    // of the SQL; the numbering follows the order of updateValues
-                                    // because ExecuteWithParameters names the parameters the same
-                                    // way.
-                                    str += "@p" + updateValues.Count + ",";
-                                    updateValues.Add(ht[dc.ColumnName].ToString().Trim());
-                                }
                                 else
                                     str += "null,";
                             }
+                            else if (ht[dc.ColumnName] != null)
+                            {
+                                // Every other column type goes in as a numbered parameter
+                                // holding the trimmed string, so the text never becomes part
+                                // of the SQL; the numbering follows the order of updateValues
+                                // because ExecuteWithParameters names the parameters the same
+                                // way.
+                                str += "@p" + updateValues.Count + ",";
+                                updateValues.Add(ht[dc.ColumnName].ToString().Trim());
+                            }
+                            else
+                                str += "null,";
                         }
-                        if (str.Length > 0)
-                            str = str.Remove(str.Length - 1);
-                        str += " where id=" + id.ToString();
-                        //执行更新操作
-                        this.ExecuteWithParameters(str, updateValues);
                     }
+                    if (str.Length > 0)
+                        str = str.Remove(str.Length - 1);
+                    str += " where id=" + id.ToString();
+                    //执行更新操作
+                    this.ExecuteWithParameters(str, updateValues);
                     // Removing the matched record leaves in data only records with no local row,
                     // which the insert pass adds. A second local row with the same ID then finds
                     // no match and goes to the delete branch.
